@@ -9,9 +9,10 @@ namespace CDCPortScanner.Tests
     {
         const string Match = "Serial (COM3)\tUSB\\VID_20B1&PID_0401&MI_00\n";
         const string NoComPort = "Composite\tUSB\\VID_20B1&PID_0401&MI_00\n";
-        const string OtherVendor = "Serial (COM5)\tUSB\\VID_0403&PID_6001&MI_00\n";
+        const string OtherVendor = "Serial (COM5)\tUSB\\VID_0403&PID_0401&MI_00\n";
 
-        // Runs the program on a table, types the input, reads the output and kills it.
+        // Runs the program on a table, types the input, reads the output, waits a second for no
+        // more, and kills it.
         static void Expect(string table, string[] input, params string[] output)
         {
             string folder = Directory.CreateTempSubdirectory().FullName;
@@ -31,6 +32,7 @@ namespace CDCPortScanner.Tests
                 {
                     Assert.Equal(line, process.StandardOutput.ReadLineAsync().WaitAsync(TimeSpan.FromSeconds(30)).Result);
                 }
+                Assert.False(process.StandardOutput.ReadLineAsync().Wait(1000));
             }
             finally
             {
@@ -41,9 +43,9 @@ namespace CDCPortScanner.Tests
         [Fact]
         public void NextNamesEachMatchingComPortAndOtherInputIsIgnored()
         {
-            string table = Match + NoComPort + OtherVendor + "Port (COM1)\t\n" + Match.Replace("COM3", "COM4");
-            Expect(table, ["Hello", "next", "Next", "Next"], "Device: Serial (COM3)", "Device: Serial (COM4)",
-                "Device: Serial (COM3)", "Device: Serial (COM4)");
+            string table = Match + NoComPort + OtherVendor + Match.Replace("0401", "6001") + "Port (COM1)\t\n"
+                + Match.Replace("COM3", "COM4");
+            Expect(table, ["Hello", "next", "Next"], "Device: Serial (COM3)", "Device: Serial (COM4)");
         }
 
         [Fact]
