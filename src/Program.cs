@@ -20,16 +20,18 @@ namespace CDCPortScanner
                 // waiting.
                 if (input == "Next")
                 {
-                    ManagementObjectCollection retObjects = searcher.Get();
+                    using ManagementObjectCollection retObjects = searcher.Get();
                     if (retObjects.Count > 0)
                     {
                         bool devicefound = false;
                         // Runs the WMI query a second time rather than iterating retObjects, so
                         // the device list can differ from the count checked above.
-                        foreach (ManagementObject queryobj in searcher.Get())
+                        using ManagementObjectCollection devices = searcher.Get();
+                        foreach (ManagementObject queryobj in devices)
                         {
                             string name = queryobj["Name"]?.ToString();
                             string deviceId = queryobj["DeviceID"]?.ToString();
+                            queryobj.Dispose();
 
                             if (!string.IsNullOrEmpty(deviceId))
                             {

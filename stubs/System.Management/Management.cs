@@ -7,9 +7,9 @@ using System.Text.RegularExpressions;
 
 namespace System.Management
 {
-    public class ManagementObject : Dictionary<string, object> { }
+    public class ManagementObject : Dictionary<string, object>, IDisposable { public void Dispose() { } }
 
-    public class ManagementObjectCollection : List<ManagementObject> { }
+    public class ManagementObjectCollection : List<ManagementObject>, IDisposable { public void Dispose() { } }
 
     public class ManagementObjectSearcher
     {
