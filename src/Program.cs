@@ -67,14 +67,14 @@ namespace CDCPortScanner
             // Returns null when the key is absent or no '&' follows it, so a trailing segment such
             // as PID at the end of the ID is never returned; e.g. "USB\VID_20B1&PID_0401\5&..."
             // yields "20B1" for "VID_".
-            int vidIndex = deviceId.IndexOf(key);
-            if (vidIndex >= 0)
+            int startIndex = deviceId.IndexOf(key);
+            if (startIndex >= 0)
             {
-                vidIndex += key.Length;
-                int endIndex = deviceId.IndexOf('&', vidIndex);
-                if (endIndex > vidIndex)
+                startIndex += key.Length;
+                int endIndex = deviceId.IndexOf('&', startIndex);
+                if (endIndex > startIndex)
                 {
-                    return deviceId.Substring(vidIndex, endIndex - vidIndex);
+                    return deviceId.Substring(startIndex, endIndex - startIndex);
                 }
             }
             return null;
